@@ -120,6 +120,12 @@ namespace Net
       }
     }
     
+    public static void Main()
+    {
+      Initialize();
+      Run();
+    }
+    
     public static void DoNothing()
     {
     }
