@@ -115,8 +115,8 @@ namespace Net
         PABCSystem.PABCSystem.IsConsoleApplication = true;
         PABCSystem.PABCSystem.__CONFIG__.Add("locale", "ru");
         PABCSystem.PABCSystem.__CONFIG__.Add("full_locale", "ru-RU");
-        PABCSystem_implementation______.PABCSystem_implementation______.ac();
-        PABCExtensions_implementation______.PABCExtensions_implementation______.ae();
+        PABCSystem_implementation______.PABCSystem_implementation______.Initialize();
+        PABCExtensions_implementation______.PABCExtensions_implementation______.Initialize();
       }
     }
     

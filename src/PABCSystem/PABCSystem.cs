@@ -41,7 +41,7 @@ namespace PABCSystem_implementation______
 {
 	public static class PABCSystem_implementation______
 	{
-		public static void ac()
+		public static void Initialize()
 		{
 			PABCSystem.PABCSystem.CurrentIO = new PABCSystem.ConsoleIO();
 		}
@@ -53,6 +53,6 @@ namespace PABCExtensions_implementation______
 	public static class PABCExtensions_implementation______
 	{
 		// The extensions unit keeps no state, so it has nothing to set up.
-		public static void ae() { }
+		public static void Initialize() { }
 	}
 }
