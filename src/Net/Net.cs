@@ -20,10 +20,9 @@ namespace Net
       int port = 0;
       PABCSystem.PABCSystem.Read(ref port);
       PABCSystem.PABCSystem.Readln();
-      var serv_ip = System.Net.IPAddress.Any;
       // IPAddress.Any binds every local interface, so senders on any network the machine is
       // attached to can connect to this port.
-      var server = new System.Net.Sockets.TcpListener(serv_ip, port);
+      var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, port);
       server.Start();
       PABCSystem.PABCSystem.writeln(new object[]{
         "SERVER IN ",
