@@ -24,10 +24,10 @@ namespace Net
       // attached to can connect to this port.
       var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, port);
       server.Start();
-      PABCSystem.PABCSystem.writeln(new object[]{
+      PABCSystem.PABCSystem.writeln(
         "SERVER IN ",
         System.Net.Dns.GetHostByName(System.Net.Dns.GetHostName())
-      });
+      );
       
       byte[] buff_dyn_array = null;
       // Each connection carries one message: accept, read once, print, close, then wait for the
@@ -48,10 +48,10 @@ namespace Net
         // Decoding only amount bytes keeps leftovers from an earlier, longer message out of this
         // one.
         message = Encoding.UTF8.GetString(buff_dyn_array, 0, amount);
-        PABCSystem.PABCSystem.writeln(new object[]{
+        PABCSystem.PABCSystem.writeln(
           " --> ",
           message
-        });
+        );
         stream.Close();
         Client.Close();
       }
