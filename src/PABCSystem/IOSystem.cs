@@ -8,7 +8,7 @@ namespace PABCSystem
 	public interface IOSystem
 	{
 		/// <summary>
-		/// Presumably looks at the next input character without consuming it.
+		/// Looks at the next input character without consuming it; -1 at the end of input.
 		/// </summary>
 		int peek();
 		
